@@ -197,6 +197,17 @@ namespace VIAPluginBridge
         /// </summary>
         DBG_OCSP = unchecked((int)0x80000000),
         /// <summary>
+        /// The categories the GUI logs under, each one of the bits above; LL_ALL is every bit.
+        /// </summary>
+        ANUI_TRACE = DBG_UI,
+        DBG_UI_DEBUG_FLAGS = DBG_UI,
+        LOG_MGR_UI = DBG_UI,
+        VIA_APP = DBG_UI,
+        CLIENT = DBG_HTTP,
+        APR_COMMON = DBG_PROFILE,
+        GATEWAY_LIST_MGMT = DBG_PROFILE,
+        LL_ALL = -1,
+        /// <summary>
         /// Unlike the entries above, the last three members are sizes and limits, not flag bits;
         /// MAX_NAME_LENGTH is 255.
         /// </summary>
