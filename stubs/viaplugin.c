@@ -304,7 +304,8 @@ void fnClass_ANPropSheetInterface(int a, int b)
                      : waiting ? u"Launching Profi" : u"Disconnected";
     logLine("initialise:", state);
     RAISE(InitStateResponse, state);
-    if (hasProfile) { sendProfiles(); sendNetwork(); }
+    if (hasProfile) sendProfiles();
+    sendNetwork();
 }
 
 void fnClass_DownloadProfile(const wch *address, const wch *userName, const wch *password, const wch *profileName,

@@ -1,5 +1,4 @@
 using System.Windows;
-using ObjModuleCommon;
 using pelteNo.Utility;
 
 namespace pelteNo

@@ -588,6 +588,8 @@ namespace pelteNo
         {
             
             _appState = ViaAppState.GetInstance;
+            // The app state finds the pages through this view model.
+            _appState.ViewModelManager = this;
 
             _userProfile = UserProfile.GetInstance;
             mngdComp = MngdComponent.Instance;

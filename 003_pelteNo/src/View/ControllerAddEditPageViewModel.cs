@@ -1,5 +1,4 @@
 using pelteNo.Utility;
-using pelteNo.ViewModel;
 using System.Windows;
 using System.Windows.Input;
 
@@ -34,7 +33,7 @@ namespace pelteNo.View
         {
             // A message whose ID is the default value opens the page in add mode; any other ID is
             // taken as an edit and must be an MsgEditControllerEntry.
-            if (message.MessageID == default(ViewModelMessageID))
+            if (message.MessageID == default(VMMessageIds))
             {
                 _opType = OperationType.OP_ADD;
             }

@@ -20,7 +20,6 @@ namespace pelteNo.View
         private MngdComponent mngdComp;
         private UserProfile _userProfile;
         private PageVisibilityConverter _pageVisibility;
-        private ProfileTypes _profileType;
         private IGetPassword _passwordContainer;
         private string errMsg;
         private bool showErrMsg;

@@ -90,7 +90,7 @@ namespace pelteNo.View
             {
                 Logger.DebugPrint(LOG_LEVEL.LOG_INFO, DEBUG_FLAGS.DBG_UI, String.Format("User changed the controller entry from {0} to {1}", this._selectioIndex, value));
                 this._selectioIndex = value;
-                OnPropertyChanged("SelectedIndex");
+                OnPropertyChanged("SelectionIndex");
             }
         }
 
@@ -483,6 +483,8 @@ namespace pelteNo.View
         #region AddController Command
         void OnCmdAddController()
         {
+            // The default message id opens the add/edit page in add mode.
+            _viewModelManager.SendMessage(ViaPages.PageControllerAddEdit, new ViewModelMessage());
         }
         #endregion
 

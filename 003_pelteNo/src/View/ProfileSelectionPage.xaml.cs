@@ -1,8 +1,6 @@
 using System.Net.Security;
 using System.Windows;
 using System.Windows.Controls;
-using pelteNo.Model;
-using pelteNo.Utils;
 
 namespace pelteNo.View
 {

@@ -11,7 +11,6 @@ using System.Windows.Interop;
 using System.Windows.Forms.Integration;
 using VIAPluginBridge;
 using pelteNo.Utility;
-using pelteNo.ViewModel;
 
 namespace pelteNo.View
 {

@@ -3,6 +3,7 @@ using pelteNo.Utility;
 using System.Windows.Input;
 using System.Security;
 using System.Runtime.InteropServices;
+using VIAPluginBridge;
 
 namespace pelteNo.View
 {

@@ -1,0 +1,94 @@
+using System.Collections.ObjectModel;
+using System.Windows.Input;
+using pelteNo.Utility;
+using VIAPluginBridge;
+
+namespace pelteNo.View
+{
+    /// <summary>
+    /// The auth profiles a gateway offers; the one chosen is downloaded. Pushed over the download
+    /// or gateway page, which then handles the download's outcome.
+    /// </summary>
+    class ProfileSelectionViewModel : BasePageViewModel
+    {
+        private ObservableCollection<AuthProfileManaged> _authProfiles = new ObservableCollection<AuthProfileManaged>();
+        private string _serverName;
+        private ICommand _selectProfileCmd;
+
+        public ProfileSelectionViewModel(IViewModelManager vmManager)
+            : base(vmManager)
+        {
+            MngdComponent.Instance.AuthProfileListHandler = list =>
+            {
+                ServerName = list.connectingServerName;
+                _authProfiles.Clear();
+                list.authProfiles.ForEach(p => _authProfiles.Add(p));
+            };
+        }
+
+        public ObservableCollection<AuthProfileManaged> AuthProfiles
+        {
+            get { return _authProfiles; }
+        }
+
+        public string ServerName
+        {
+            get { return _serverName; }
+            set { _serverName = value; OnPropertyChanged("ServerName"); }
+        }
+
+        /// <summary>
+        /// The parameter is the chosen AuthProfileManaged.
+        /// </summary>
+        public ICommand SelectProfileCmd
+        {
+            get
+            {
+                if (_selectProfileCmd == null)
+                {
+                    _selectProfileCmd = new DelegateCommand(p => OnProfileSelected(p as AuthProfileManaged));
+                }
+                return _selectProfileCmd;
+            }
+        }
+
+        void OnProfileSelected(AuthProfileManaged authProfile)
+        {
+            if (authProfile == null)
+            {
+                return;
+            }
+            Logger.DebugPrint(LOG_LEVEL.INFO, DEBUG_FLAGS.APR_COMMON, "User selected the auth profile " + authProfile.name);
+            ViaAppState.GetInstance.PopPage();
+            UserProfile user = UserProfile.GetInstance;
+            user.Profile = authProfile.name;
+            user.IsDownloadRequestInProgress = true;
+            MngdComponent.Instance.DownloadProfile(user.VpnUrl, user.UserName, user.Password, user.Profile,
+                                                   user.AuthType, user.EncodeType, user.CertFilteringCriteria, user.CertAuthPort);
+        }
+
+        public override string Name
+        {
+            get { return "Select Profile"; }
+        }
+
+        public override string LeftBtnName
+        {
+            get { return "Cancel"; }
+        }
+
+        /// <summary>
+        /// Cancel stops the download and goes back to the page beneath.
+        /// </summary>
+        public override void OnLeftCmd()
+        {
+            ViaAppState.GetInstance.PopPage();
+            MngdComponent.Instance.CancelDownloadProfile();
+        }
+
+        public override ViaPages PageID
+        {
+            get { return ViaPages.PageProfileSelection; }
+        }
+    }
+}
