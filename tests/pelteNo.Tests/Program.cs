@@ -23,7 +23,17 @@ namespace pelteNo.Tests
         static Program()
         {
             // The user gateway file goes under a folder of the tests' own.
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "pelteNo-tests-" + Guid.NewGuid()));
+            string folder = Path.Combine(Path.GetTempPath(), "pelteNo-tests-" + Guid.NewGuid());
+            Directory.CreateDirectory(folder);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+        }
+
+        /// <summary>
+        /// Where MultiProfileConfigContainer keeps the user's gateways.
+        /// </summary>
+        public static string UserGatewayFile
+        {
+            get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\pelteNo\pelteNo\UserGatewayList.dat"; }
         }
 
         public static IViaPlugin Engine
@@ -34,7 +44,6 @@ namespace pelteNo.Tests
         public static Pages Start()
         {
             Engine.SetResponseHandler(null);
-            Engine.ClearVPNProfile();
             foreach (Type type in new[] { typeof(ViaAppState), typeof(UserProfile), typeof(MngdComponent), typeof(TabItemContainer) })
             {
                 Anew(type, "_instance");
@@ -43,6 +52,9 @@ namespace pelteNo.Tests
             Anew(typeof(NetworkInformation), "_sNetworkInformationInstance");
             VPNProfileContainer.VPNProfContnrInstance = null;
             SynchronizationContext.SetSynchronizationContext(null);
+
+            // The engine starts without a profile.
+            MngdComponent.Instance.ClearVPNProfiles();
 
             // App.OnStartup, the main window's pages, and the engine's initialisation once the
             // window is loaded, which ends on the status page.
