@@ -37,8 +37,9 @@ namespace pelteNo.View
         }
 
         /// <summary>
-        /// DelegateCommand does not requery CanExecute by itself, so a VPN state change has to
-        /// raise it explicitly for the OK button to enable or disable.
+        /// DelegateCommand does not requery CanExecute by itself, so a VPN state change or a new
+        /// selection has to raise it explicitly for the OK, edit and delete buttons to enable or
+        /// disable.
         /// </summary>
         void ChangeButtonState()
         {
@@ -46,6 +47,8 @@ namespace pelteNo.View
             if (null != vm)
             {
                 (vm.CmdOK as DelegateCommand).RaiseCanExecuteChanged();
+                (vm.CmdEditControllerEntry as DelegateCommand).RaiseCanExecuteChanged();
+                (vm.CmdDeleteControllerEntry as DelegateCommand).RaiseCanExecuteChanged();
                 Logger.DebugPrint(VIAPluginBridge.LOG_LEVEL.LOG_ERROR, VIAPluginBridge.DEBUG_FLAGS.DBG_UI, "Raised the Ok Command CanExecureChanged event", "", "MultiControllerPage::ChangeButtonState");
             }
         }
@@ -109,6 +112,11 @@ namespace pelteNo.View
             ViaAppState.GetInstance.PushPage(ViaPages.PageControllerAddEdit);
         }
        
+        private void ControllerList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ChangeButtonState();
+        }
+
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             // Bound on Loaded, once the DataContext is set; the path goes through the view model's
