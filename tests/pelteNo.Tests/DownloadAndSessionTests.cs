@@ -22,7 +22,7 @@ namespace pelteNo.Tests
             Assert.Equal("gw.example.test", selection.ServerName);
             appState.PushPage(ViaPages.PageProfileSelection);
 
-            selection.SelectProfileCmd.Execute(selection.AuthProfiles.First(p => p.name == "banner"));
+            selection.SelectProfileCmd.Execute(selection.AuthProfiles.First(p => p.Name == "banner"));
 
             Assert.IsType<VPNStatusPageViewModel>(appState.CurrentVisiblePage);
             Assert.Equal("banner", Assert.Single(VPNProfileContainer.VPNProfContnrInstance.VPNProfileList).ProfileName);

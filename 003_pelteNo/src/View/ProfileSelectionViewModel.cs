@@ -11,7 +11,8 @@ namespace pelteNo.View
     /// </summary>
     class ProfileSelectionViewModel : BasePageViewModel
     {
-        private ObservableCollection<AuthProfileManaged> _authProfiles = new ObservableCollection<AuthProfileManaged>();
+        // As Property items, whose name and description views can bind.
+        private ObservableCollection<Property> _authProfiles = new ObservableCollection<Property>();
         private string _serverName;
         private ICommand _selectProfileCmd;
 
@@ -22,11 +23,11 @@ namespace pelteNo.View
             {
                 ServerName = list.connectingServerName;
                 _authProfiles.Clear();
-                list.authProfiles.ForEach(p => _authProfiles.Add(p));
+                list.authProfiles.ForEach(p => _authProfiles.Add(new Property(new PropertyManaged { Name = p.name, Description = p.description })));
             };
         }
 
-        public ObservableCollection<AuthProfileManaged> AuthProfiles
+        public ObservableCollection<Property> AuthProfiles
         {
             get { return _authProfiles; }
         }
@@ -38,7 +39,7 @@ namespace pelteNo.View
         }
 
         /// <summary>
-        /// The parameter is the chosen AuthProfileManaged.
+        /// The parameter is the chosen auth profile.
         /// </summary>
         public ICommand SelectProfileCmd
         {
@@ -46,22 +47,22 @@ namespace pelteNo.View
             {
                 if (_selectProfileCmd == null)
                 {
-                    _selectProfileCmd = new DelegateCommand(p => OnProfileSelected(p as AuthProfileManaged));
+                    _selectProfileCmd = new DelegateCommand(p => OnProfileSelected(p as Property));
                 }
                 return _selectProfileCmd;
             }
         }
 
-        void OnProfileSelected(AuthProfileManaged authProfile)
+        void OnProfileSelected(Property authProfile)
         {
             if (authProfile == null)
             {
                 return;
             }
-            Logger.DebugPrint(LOG_LEVEL.INFO, DEBUG_FLAGS.APR_COMMON, "User selected the auth profile " + authProfile.name);
+            Logger.DebugPrint(LOG_LEVEL.INFO, DEBUG_FLAGS.APR_COMMON, "User selected the auth profile " + authProfile.Name);
             ViaAppState.GetInstance.PopPage();
             UserProfile user = UserProfile.GetInstance;
-            user.Profile = authProfile.name;
+            user.Profile = authProfile.Name;
             user.IsDownloadRequestInProgress = true;
             MngdComponent.Instance.DownloadProfile(user.VpnUrl, user.UserName, user.Password, user.Profile,
                                                    user.AuthType, user.EncodeType, user.CertFilteringCriteria, user.CertAuthPort);
