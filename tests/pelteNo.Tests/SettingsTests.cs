@@ -86,6 +86,7 @@ namespace pelteNo.Tests
             Logger.DebugPrint(LOG_LEVEL.INFO, DEBUG_FLAGS.DBG_UI, "log tab marker");
 
             logTab.SendLogsCmd.Execute(null);
+            Assert.Contains("SettingsTests.cs:TheLogTabSendsAndClearsTheEngineLog:", File.ReadAllText("VIAPlugin.log.sent"));
             Assert.Contains("log tab marker", File.ReadAllText("VIAPlugin.log.sent"));
             logTab.ClearLogsCmd.Execute(null);
             Assert.DoesNotContain("log tab marker", File.ReadAllText("VIAPlugin.log"));
