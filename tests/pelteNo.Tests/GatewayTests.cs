@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -10,7 +11,8 @@ using Xunit;
 namespace pelteNo.Tests
 {
     /// <summary>
-    /// One admin gateway in HKLM and three of the user's in the user file, the third active.
+    /// One admin gateway in HKLM, beside one with a blank name that the list leaves out, and three
+    /// of the user's in the user file, the third active.
     /// </summary>
     public class GatewayTests : IDisposable
     {
@@ -29,7 +31,7 @@ namespace pelteNo.Tests
         {
             using (RegistryKey admin = Registry.LocalMachine.CreateSubKey(KeyPath))
             {
-                admin.SetValue("GatewayList", Encoding.UTF8.GetBytes(Encoded("Admin")), RegistryValueKind.Binary);
+                admin.SetValue("GatewayList", Encoding.UTF8.GetBytes(Encoded("Admin", "")), RegistryValueKind.Binary);
             }
             using (RegistryKey user = Registry.CurrentUser.CreateSubKey(KeyPath))
             {
@@ -56,7 +58,12 @@ namespace pelteNo.Tests
             pages.Page<VPNStatusPageViewModel>().VPNCmd.Execute(null);
             Assert.Same(gateways, ViaAppState.GetInstance.CurrentVisiblePage);
 
+            List<string> changed = new List<string>();
+            gateways.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
             gateways.SelectionIndex = 2;
+            // The row's edit and delete buttons show by IsItemSelected.
+            Assert.Contains("IsItemSelected", changed);
+            Assert.False(gateways.IsItemSelected);
             gateways.CmdEditControllerEntry.Execute(null);
             ControllerAddEditPageViewModel edit = pages.Page<ControllerAddEditPageViewModel>();
             Assert.Equal("Second", edit.ControllerName);
@@ -74,6 +81,19 @@ namespace pelteNo.Tests
             Assert.Equal(new[] { "Admin", "Second", "Third" }, gateways.Controllers.Select(c => c.Name));
             Assert.Equal("https://second.example.test/edited", gateways.Controllers[1].URL);
             Assert.Equal(2, gateways.UserSelectedItem);
+        }
+
+        [Fact]
+        public void TheStatusPagesLeftButtonOpensTheGatewaysOverIt()
+        {
+            Program.Start();
+            ViaAppState appState = ViaAppState.GetInstance;
+            Program.Download("none");
+            Assert.Equal("MultiProfileController", appState.LeftBtnName);
+
+            appState.CurrentVisiblePage.OnLeftCmd();
+            MultiControllerViewModel gateways = Assert.IsType<MultiControllerViewModel>(appState.CurrentVisiblePage);
+            Assert.True(gateways.IsPagePushed);
         }
 
         [Fact]

@@ -14,6 +14,8 @@ namespace pelteNo.Tests
             Assert.Equal(new[] { "Download Profile" }, pages.InitReplies);
             Assert.IsType<VPNStatusPageViewModel>(ViaAppState.GetInstance.CurrentVisiblePage);
             Assert.Equal("Setting", ViaAppState.GetInstance.RightBtnName);
+            // No saved gateways to open.
+            Assert.Null(ViaAppState.GetInstance.LeftBtnName);
 
             Program.Download("xauth");
             MngdComponent.Instance.InitializePlugin();

@@ -336,7 +336,7 @@ namespace pelteNo.Utility
                 _vpnControllers[selectedEntry].URL = controllerUrl;
                 // Maps a visible position to a user-list position by subtracting the admin count.
                 // For example, with 3 admin entries, selection 5 maps to user index 2.
-                int index = selectedEntry - ((_vpnConfigurationAdmin == null) ? 0 : _vpnConfigurationAdmin.VPNServerList.Count);
+                int index = selectedEntry - AdminEntryCount;
                 Logger.DebugPrint(VIAPluginBridge.LOG_LEVEL.LOG_LVL_VERBOSE, VIAPluginBridge.DEBUG_FLAGS.GATEWAY_LIST_MGMT, String.Format("UpdateControllerEntry index:" , index));
 
                 _vpnConfigurationUser.VPNServerList[index].Name = controllerName;
@@ -359,14 +359,23 @@ namespace pelteNo.Utility
         /// </summary>
         internal bool CanEntryBeEditedOrDeleted(int selectioIndex)
         {
-            return _vpnConfigurationAdmin == null || selectioIndex >= _vpnConfigurationAdmin.VPNServerList.Count;
+            return _vpnConfigurationAdmin == null || selectioIndex >= AdminEntryCount;
+        }
+
+        /// <summary>
+        /// The admin entries the visible list holds; those left out for a blank name or URL are not
+        /// counted.
+        /// </summary>
+        private int AdminEntryCount
+        {
+            get { return (_vpnConfigurationAdmin == null) ? 0 : _vpnConfigurationAdmin.VPNServerList.Count(p => _vpnControllers.Contains(p)); }
         }
 
         internal void DeleteControllerEntry(int selectionIndex)
         {
             try
             {
-                int index = selectionIndex - ((_vpnConfigurationAdmin == null) ? 0 : _vpnConfigurationAdmin.VPNServerList.Count);
+                int index = selectionIndex - AdminEntryCount;
                 VpnControllers.RemoveAt(selectionIndex);
                 _vpnConfigurationUser.VPNServerList.RemoveAt(index);
                 // Shifts the selection down when an earlier entry is removed, so the same gateway

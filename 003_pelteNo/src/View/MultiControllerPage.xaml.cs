@@ -38,8 +38,8 @@ namespace pelteNo.View
 
         /// <summary>
         /// DelegateCommand does not requery CanExecute by itself, so a VPN state change or a new
-        /// selection has to raise it explicitly for the OK, edit and delete buttons to enable or
-        /// disable.
+        /// selection has to raise it explicitly for the OK, edit, delete and existing-session buttons
+        /// to enable or disable.
         /// </summary>
         void ChangeButtonState()
         {
@@ -49,6 +49,7 @@ namespace pelteNo.View
                 (vm.CmdOK as DelegateCommand).RaiseCanExecuteChanged();
                 (vm.CmdEditControllerEntry as DelegateCommand).RaiseCanExecuteChanged();
                 (vm.CmdDeleteControllerEntry as DelegateCommand).RaiseCanExecuteChanged();
+                (vm.CmdDisconnectExistingVPNSession as DelegateCommand).RaiseCanExecuteChanged();
                 Logger.DebugPrint(VIAPluginBridge.LOG_LEVEL.LOG_ERROR, VIAPluginBridge.DEBUG_FLAGS.DBG_UI, "Raised the Ok Command CanExecureChanged event", "", "MultiControllerPage::ChangeButtonState");
             }
         }

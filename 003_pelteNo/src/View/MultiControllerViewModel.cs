@@ -90,6 +90,7 @@ namespace pelteNo.View
             {
                 Logger.DebugPrint(LOG_LEVEL.LOG_INFO, DEBUG_FLAGS.DBG_UI, String.Format("User changed the controller entry from {0} to {1}", this._selectioIndex, value));
                 this._selectioIndex = value;
+                IsItemSelected = true;
                 OnPropertyChanged("SelectionIndex");
             }
         }

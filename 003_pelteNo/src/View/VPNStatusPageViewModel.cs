@@ -81,6 +81,14 @@ namespace pelteNo.View
             OnVPNCommand();
         }
 
+        /// <summary>
+        /// The saved gateways open over the status page, when there are any.
+        /// </summary>
+        public override string LeftBtnName
+        {
+            get { return (MultiProfileConfigContainer.Instance.VpnControllers.Count > 0) ? "MultiProfileController" : null; }
+        }
+
         public override string RightBtnName
         {
             get { return "Setting"; }
@@ -89,6 +97,11 @@ namespace pelteNo.View
         public override ViaPages PageID
         {
             get { return ViaPages.PageVPNStatus; }
+        }
+
+        public override void OnLeftCmd()
+        {
+            ViaAppState.GetInstance.PushPage(ViaPages.PageMultiController);
         }
 
         public override void OnRightCmd()
