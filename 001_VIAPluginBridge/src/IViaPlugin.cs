@@ -27,7 +27,6 @@ namespace VIAPluginBridge
         void SystemStateChange(SYSTEM_STATE_CHANGE_MANAGED stateChange);
         void ApplicationAboutToExit();
         void DebugPrint(uint level, uint category, string file, string function, int line, string message);
-        void ClearLog();
         void ClearLogs();
         void SendLogs();
         void CloseLog();

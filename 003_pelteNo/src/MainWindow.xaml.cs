@@ -47,7 +47,14 @@ namespace pelteNo
 
             _trayIcon = new System.Windows.Forms.NotifyIcon();
             _trayIcon.Icon = Properties.Resources.antraylogo;
-            _trayIcon.Click += (sender, e) => ((MainWindowViewModel)DataContext).AppStatusForSystemTray.OnSystemTrayClick();
+            // Click comes for every mouse button; only the left one acts.
+            _trayIcon.MouseClick += (sender, e) =>
+            {
+                if (e.Button == System.Windows.Forms.MouseButtons.Left)
+                {
+                    ((MainWindowViewModel)DataContext).AppStatusForSystemTray.OnSystemTrayClick();
+                }
+            };
             appState.PropertyChanged += AppState_PropertyChanged;
             UpdateTrayIcon();
             _trayIcon.Visible = true;
@@ -90,6 +97,12 @@ namespace pelteNo
         {
             // The engine is initialised once the window is up; its reply shows the status page.
             ((MainWindowViewModel)DataContext).InitializePluginCmd.Execute(null);
+            // A hide asked before the window was first shown did nothing, so it is done now.
+            if ((WINDOW_STATE_CHANGE)GetValue(PluginWindowStateProperty) == WINDOW_STATE_CHANGE.WSC_HIDE ||
+                (WINDOW_STATE_CHANGE)GetValue(NetworkWindowStateProperty) == WINDOW_STATE_CHANGE.WSC_HIDE)
+            {
+                Hide();
+            }
         }
 
         /// <summary>

@@ -8,21 +8,17 @@ namespace pelteNo.Utility
 
     public class WebBrowserNavigateErrorEventArgs : EventArgs
     {
-        public WebBrowserNavigateErrorEventArgs(string url, string frame, int statusCode, bool cancel)
+        public WebBrowserNavigateErrorEventArgs(string url, int statusCode)
         {
             Url = url;
-            Frame = frame;
             StatusCode = statusCode;
-            Cancel = cancel;
         }
 
         public string Url { get; private set; }
-        public string Frame { get; private set; }
         /// <summary>
         /// The HTTP status or the WinINet error of the failed navigation.
         /// </summary>
         public int StatusCode { get; private set; }
-        public bool Cancel { get; set; }
     }
 
     /// <summary>
@@ -77,9 +73,7 @@ namespace pelteNo.Utility
 
             public void NavigateError(object pDisp, ref object url, ref object frame, ref object statusCode, ref bool cancel)
             {
-                WebBrowserNavigateErrorEventArgs e = new WebBrowserNavigateErrorEventArgs((string)url, frame as string, (int)statusCode, cancel);
-                _browser.OnNavigateError(e);
-                cancel = e.Cancel;
+                _browser.OnNavigateError(new WebBrowserNavigateErrorEventArgs((string)url, (int)statusCode));
             }
         }
     }

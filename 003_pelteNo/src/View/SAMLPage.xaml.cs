@@ -54,6 +54,8 @@ namespace pelteNo.View
         private bool _isSecurityAlertOnTop = false;
         private SecurityAlert popup;
         private string _navigationUrl;
+        // The view model this page set its handler on; DataContext may be gone by Unloaded.
+        private SAMLViewModel _viewModel;
 
         public SAMLPage()
         {
@@ -165,6 +167,7 @@ namespace pelteNo.View
             {
                 // The view model starts sign-in by calling this handler with the address, result
                 // address, controller and form data.
+                _viewModel = vModel;
                 vModel.NavigateHandler = new Action<string, string, string, string>(NavigationRequestHandler);
             }
             BtnRetry.IsOperationInProgress = false;
@@ -414,6 +417,11 @@ namespace pelteNo.View
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             WindowsInterop.SecurityAlertDialogHandler -= WindowsInterop_SecurityAlertDialogHandler;
+            // The handler is taken back unless a newer page has already set its own.
+            if (_viewModel != null && _viewModel.NavigateHandler == new Action<string, string, string, string>(NavigationRequestHandler))
+            {
+                _viewModel.NavigateHandler = null;
+            }
         }
 
         private BitmapSource CopyScreen(int left, int top, int right, int bottom)

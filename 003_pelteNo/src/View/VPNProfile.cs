@@ -78,7 +78,6 @@ namespace pelteNo.View
     {
         public string ProfileName { get; set; }
         public string UserName { get; set; }
-        public string ProfileStore { get; set; }
         public string DateTime { get; set; }
         public string AuthenticationType { get; set; }
         public ObservableCollection<ProfileProperty> ProfileDtls { get; set; }
@@ -87,7 +86,6 @@ namespace pelteNo.View
         {
             ProfileName = profile.ProfileName;
             UserName = profile.UserName;
-            ProfileStore = profile.namename;
             DateTime = profile.DateTime;
             AuthenticationType = profile.AuthenticationType;
             ProfileDtls = new ObservableCollection<ProfileProperty>(profile.ProfileDtls.Select(p => new ProfileProperty(p, certificates)));
