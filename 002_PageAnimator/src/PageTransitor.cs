@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Threading;
+using System.Threading.Tasks;
 using VIAPluginBridge;
 
 namespace PageAnimator
@@ -58,6 +59,9 @@ namespace PageAnimator
         private Storyboard slideHorizontallyLR;
         bool _bIsAninmating = false;
         AutoResetEvent autoEvent;
+        // Each transition is queued behind the one called before it, so they wait for the event
+        // and run in the order they were called.
+        Task _queuedTransitions = Task.CompletedTask;
         IViaPlugin _viaPlugin;
 
 
@@ -289,12 +293,12 @@ namespace PageAnimator
                 currentPresenter.Content = newPage;
                 return;
             }
-            ThreadPool.QueueUserWorkItem(o =>
+            _queuedTransitions = _queuedTransitions.ContinueWith(o =>
             {
                 _viaPlugin.DebugPrint((uint)TraceLevel.TRACE1, (uint)ETraceCategory.VIA_TRACE_CAT_SYSTEM_BIT_MASK, "PageTransitor", "Push",
                    0, "PageTransition: Step 3 - Waiting for Sliding in");
                 // Blocks this pool thread, not the UI thread, until the running animation's
-                // Completed handler sets the event, so Push calls queue up behind each other.
+                // Completed handler sets the event; the queue keeps the calls in order.
                 autoEvent.WaitOne();
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
@@ -311,14 +315,14 @@ namespace PageAnimator
         //Clears the current page and show the old page with Slide down animation
         public void Pop()
         {
-            // Checked before queuing so the caller gets the exception on its own thread, but pops
-            // still waiting are not counted, hence the second check.
-            if (pageStack.Count() == 0)
+            // Checked before queuing so the caller gets the exception on its own thread; while
+            // transitions are still queued a push may yet fill the stack, hence the second check.
+            if (pageStack.Count() == 0 && _queuedTransitions.IsCompleted)
             {
                 throw new Exception("Pages are not available to pop-out");
             }
             this.TransitionType = PageTransitionType.SlideDown;
-            ThreadPool.QueueUserWorkItem(o =>
+            _queuedTransitions = _queuedTransitions.ContinueWith(o =>
             {
                 _viaPlugin.DebugPrint((uint)TraceLevel.TRACE1, (uint)ETraceCategory.VIA_TRACE_CAT_SYSTEM_BIT_MASK, "PageTransitor", "Pop",
                       0, "PageTransition: Step 3 - Waiting for Sliding down");
@@ -326,11 +330,12 @@ namespace PageAnimator
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     // Checked again because an earlier queued Pop may have emptied the stack while
-                    // this one waited; the event is not set on this path.
+                    // this one waited; no animation runs, so the event is set again here.
                     if (pageStack.Count == 0)
                     {
                         _viaPlugin.DebugPrint((uint)TraceLevel.ERROR, (uint)ETraceCategory.VIA_TRACE_CAT_SYSTEM_BIT_MASK, "PageTransitor", "Pop",
                        0, "PageTransition: Step 3 - Stack is empty");
+                        autoEvent.Set();
                         return;
                     }
                     // The event is already taken here; only SlideDown_Completed sets it again.
@@ -350,7 +355,7 @@ namespace PageAnimator
                 return;
             }
 
-            ThreadPool.QueueUserWorkItem(o =>
+            _queuedTransitions = _queuedTransitions.ContinueWith(o =>
             {
                 _viaPlugin.DebugPrint((uint)TraceLevel.TRACE1, (uint)ETraceCategory.VIA_TRACE_CAT_SYSTEM_BIT_MASK, "PageTransitor",
                         "Show", 0, "PageTransition: Step 3 - Waiting for Sliding Left");
@@ -373,7 +378,7 @@ namespace PageAnimator
             return;
             }
 
-            ThreadPool.QueueUserWorkItem(o =>
+            _queuedTransitions = _queuedTransitions.ContinueWith(o =>
             {
                 _viaPlugin.DebugPrint((uint)TraceLevel.TRACE1, (uint)ETraceCategory.VIA_TRACE_CAT_SYSTEM_BIT_MASK, "", "", 0, "Animator: Waiting for Sliding Left");
                 autoEvent.WaitOne();

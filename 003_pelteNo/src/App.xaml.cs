@@ -43,12 +43,13 @@ namespace pelteNo
         }
 
         //-------------------------------------------------------------------
-        //  Destructor.
+        //  OnExit: the log is closed as the application ends.
         //-------------------------------------------------------------------
-        ~App()
+        protected override void OnExit(ExitEventArgs e)
         {
             // 로그 저장
             pelteNo.Utility.Logger.CloseLogger();
+            base.OnExit(e);
         }
 
         #endregion // #region OVERRIDE

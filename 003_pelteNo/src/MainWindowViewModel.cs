@@ -757,12 +757,11 @@ namespace pelteNo
 
             switch (e.Reason)
             {
-                // Logoff is cancelled and the engine told to clean up; on shutdown it is only
-                // told, and the shutdown is not cancelled.
+                // On logoff and on shutdown the engine is told to clean up; neither is cancelled.
                 case SessionEndReasons.Logoff:
                        // Grab the cancel property from event args object
-                    // 'true' = cancel the shutdown
-                    e.Cancel = true;                    
+                    // 'false' = let the logoff go on
+                    e.Cancel = false;                    
                     Logger.DebugPrint(LOG_LEVEL.CALLTRACE, DEBUG_FLAGS.ANUI_TRACE, string.Format("Setting Application Session Ending to :{0}", e.Cancel)); 
 
                     // if windows is close indicate the user logoff so, that we could clean the gui process

@@ -84,6 +84,28 @@ namespace pelteNo.Tests
         }
 
         [Fact]
+        public void DeletingTheSelectedGatewayLeavesNoneSelected()
+        {
+            MultiControllerViewModel gateways = Program.Start().Page<MultiControllerViewModel>();
+
+            MultiProfileConfigContainer.Instance.DeleteControllerEntry(3);
+            Assert.Equal(-1, MultiProfileConfigContainer.Instance.SelectedControllerIndex);
+            Assert.Equal(-1, gateways.UserSelectedItem);
+        }
+
+        [Fact]
+        public void AnAdminListThatCannotBeReadIsLeftOutAndTheUsersGatewaysStillLoad()
+        {
+            using (RegistryKey admin = Registry.LocalMachine.CreateSubKey(KeyPath))
+            {
+                admin.SetValue("GatewayList", Encoded("Admin"), RegistryValueKind.String);
+            }
+
+            MultiControllerViewModel gateways = Program.Start().Page<MultiControllerViewModel>();
+            Assert.Equal(new[] { "First", "Second", "Third" }, gateways.Controllers.Select(c => c.Name));
+        }
+
+        [Fact]
         public void TheStatusPagesLeftButtonOpensTheGatewaysOverIt()
         {
             Program.Start();

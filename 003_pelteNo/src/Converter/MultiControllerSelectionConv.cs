@@ -34,7 +34,11 @@ namespace pelteNo.Converter
             {
                 // if selected index is -1, hide the combo box, this will happen
                 // when the connect is visible and user clicks on connect
-                if ((int)values[0] == -1) { return Visibility.Collapsed; }
+                if ((int)values[0] == -1)
+                {
+                    if (parameter != null && parameter.ToString() == "AutomationIsSelected") { return "NotSelected"; }
+                    return Visibility.Collapsed;
+                }
 
                 int selectedIndex = (int)values[0];
                 int i = 0;

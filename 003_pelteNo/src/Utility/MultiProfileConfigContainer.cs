@@ -205,7 +205,7 @@ namespace pelteNo.Utility
         /// <summary>
         /// The admin list is a binary registry value under HKLM. Its bytes are read as UTF-8,
         /// decoded, and then parsed as XML. An absent or empty value leaves _vpnConfigurationAdmin
-        /// null.
+        /// null, and so does one that cannot be read, which is logged.
         /// </summary>
         private void ReadMultiProfileConfigFromReg()
         {
@@ -234,7 +234,7 @@ namespace pelteNo.Utility
                     }
                 }
             }
-            catch (InvalidOperationException ex)
+            catch (Exception ex)
             {
                 Logger.DebugPrint(VIAPluginBridge.LOG_LEVEL.LOG_LVL_ERROR, VIAPluginBridge.DEBUG_FLAGS.GATEWAY_LIST_MGMT, String.Format("ReadMultiProfileConfigFromReg: {0}, May be registry entry is corrupt", ex.Message) );
             }
@@ -275,7 +275,7 @@ namespace pelteNo.Utility
 
         /// <summary>
         /// New entries are always user entries. The same object goes into the visible list and the
-        /// saved list, and then the whole user file is rewritten. Errors are swallowed.
+        /// saved list, and then the whole user file is rewritten. Errors are logged.
         /// </summary>
         internal void AddControllerEntry(string controllerName, string controllerUrl)
         {
@@ -299,6 +299,7 @@ namespace pelteNo.Utility
             }
             catch (Exception ex)
             {
+                Logger.DebugPrint(VIAPluginBridge.LOG_LEVEL.LOG_LVL_ERROR, VIAPluginBridge.DEBUG_FLAGS.GATEWAY_LIST_MGMT, String.Format("AddControllerEntry: {0}", ex.Message));
             }
         }
 
@@ -379,16 +380,21 @@ namespace pelteNo.Utility
                 VpnControllers.RemoveAt(selectionIndex);
                 _vpnConfigurationUser.VPNServerList.RemoveAt(index);
                 // Shifts the selection down when an earlier entry is removed, so the same gateway
-                // stays selected. For example, deleting 1 while 4 is selected gives 3.
+                // stays selected. For example, deleting 1 while 4 is selected gives 3. Deleting the
+                // selected gateway leaves none selected.
                 if (selectionIndex < SelectedControllerIndex)
                 {
                     SelectedControllerIndex -= 1;
+                }
+                else if (selectionIndex == SelectedControllerIndex)
+                {
+                    SelectedControllerIndex = -1;
                 }
                 WriteUpdatedControllerListToFile();
             }
             catch (Exception ex)
             {
-                
+                Logger.DebugPrint(VIAPluginBridge.LOG_LEVEL.LOG_LVL_ERROR, VIAPluginBridge.DEBUG_FLAGS.GATEWAY_LIST_MGMT, String.Format("DeleteControllerEntry: {0}", ex.Message));
             }
         }
 

@@ -13,7 +13,7 @@ namespace pelteNo.Utility
 
         static VIAProgressButton()
         {
-            IsOperationInProgressProperty = DependencyProperty.Register("IsOperationInProgress", typeof(bool), typeof(VIAProgressButton), new UIPropertyMetadata(null));
+            IsOperationInProgressProperty = DependencyProperty.Register("IsOperationInProgress", typeof(bool), typeof(VIAProgressButton), new UIPropertyMetadata(false));
            
             // Makes WPF look for a default style keyed by this type instead of reusing the Button
             // style.

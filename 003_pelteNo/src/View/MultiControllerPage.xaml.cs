@@ -88,9 +88,11 @@ namespace pelteNo.View
         }
         private void OK_Click(object sender, RoutedEventArgs e)
         {
-            if ((ViaAppState.GetInstance.VpnState == APPLICATION_STATE.AS_CONNECTED) &&
-                (ViaAppState.GetInstance.VpnState == APPLICATION_STATE.AS_CONNECTING) &&
-                (ViaAppState.GetInstance.VpnState == APPLICATION_STATE.AS_DISCONNECTING) &&
+            // On a trusted network, while a session is up or changing, OK downloads no other
+            // gateway's profile, so it leaves the page.
+            if (((ViaAppState.GetInstance.VpnState == APPLICATION_STATE.AS_CONNECTED) ||
+                (ViaAppState.GetInstance.VpnState == APPLICATION_STATE.AS_CONNECTING) ||
+                (ViaAppState.GetInstance.VpnState == APPLICATION_STATE.AS_DISCONNECTING)) &&
                 (ViaAppState.GetInstance.NetworkType == VIAPluginBridge.NETWORK_TRUSTINESS.NT_TRUSTED))
             {
                 if (((IPageViewModel)this.DataContext).IsPagePushed)

@@ -224,7 +224,9 @@ namespace pelteNo.View
 
                     Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), String.Format("User has responded with \"{0}\" option", DialogResult == true ? "Yes" : "No"));
 
-                    if (DialogResult == false)
+                    // Not when OnShowExitWarning closed the prompt: it has popped the page out
+                    // already, and that cleared IsXAuthSAMLRequired.
+                    if (DialogResult == false && ViaAppState.GetInstance.IsXAuthSAMLRequired)
                     {
                         PopOutSAMLPage(1, null, null);
                     }
@@ -424,6 +426,9 @@ namespace pelteNo.View
             }
         }
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         private BitmapSource CopyScreen(int left, int top, int right, int bottom)
         {
             // Screen coordinates come from PointToScreen. The grid's fixed 460x300 size in the
@@ -434,8 +439,16 @@ namespace pelteNo.View
                 {
                     graph.CopyFromScreen(left, top, 0, 0, screenshot.Size);
                     // GetHbitmap creates a GDI bitmap handle that the Bitmap and Graphics
-                    // disposals do not cover.
-                    return Imaging.CreateBitmapSourceFromHBitmap(screenshot.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    // disposals do not cover, so it is deleted once the copy is made.
+                    IntPtr hBitmap = screenshot.GetHbitmap();
+                    try
+                    {
+                        return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                    }
                 }
             }
         }
