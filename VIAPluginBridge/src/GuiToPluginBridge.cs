@@ -34,8 +34,8 @@ namespace VIAPluginBridge
         }
 
         /// <summary>
-        /// This looks like a position within PropList, but the code shown does not check that it
-        /// stays inside the list.
+        /// The position of the selected entry within PropList; nothing checks that it stays inside
+        /// the list.
         /// </summary>
         private int m_nSelectedProperty;
         public int SelectedProperty
@@ -82,7 +82,7 @@ namespace VIAPluginBridge
         /// <summary>
         /// This property reads and writes the profile-store field.
         /// </summary>
-        public string namename
+        public string ProfileStore
         {
             get { return m_sProfileStore; }
             set { m_sProfileStore = value; }
@@ -334,9 +334,9 @@ namespace VIAPluginBridge
             switch (stateChange)
             {
                 case SYSTEM_STATE_CHANGE_MANAGED.SSC_LOG_OFF:
-                    // -2147483648 is int.MinValue, so only the top bit is set; the cast to uint
-                    // below turns it into 0x80000000 without an overflow check.
-                    bLogOffFlag = -2147483648;
+                    // int.MinValue has only the top bit set; the cast to uint below turns it into
+                    // 0x80000000 without an overflow check.
+                    bLogOffFlag = int.MinValue;
                     break;
                 case SYSTEM_STATE_CHANGE_MANAGED.SSC_SHUT_DOWN:
                     iDiagnosticFlag = 0;
@@ -379,19 +379,9 @@ namespace VIAPluginBridge
 
         public bool VPNInterfacePreInit()
         {
-            int a;
             // The native result is reduced to a bool: 0 gives false and any other value gives
             // true.
-            if (0 == fnClass_ANPropSheetInterfacePreInit())
-            {
-                a = 0;
-            }
-            else
-            {
-                a = 1;
-            }
-
-            return (a != 0);
+            return (0 != fnClass_ANPropSheetInterfacePreInit());
         }
 
         public void Dispose()

@@ -281,7 +281,7 @@ namespace VIAPluginBridge
                 {
                     ProfileName = Text(p->szProfileName),
                     UserName = Text(p->szUserName),
-                    namename = Text(p->szProfileStore),
+                    ProfileStore = Text(p->szProfileStore),
                     DateTime = Text(p->szDateTime),
                     IKEPV = p->nIKEPV,
                     AuthenticationType = Text(p->szAuthenticationType),
