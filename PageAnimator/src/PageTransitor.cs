@@ -16,7 +16,7 @@ namespace PageAnimator
     /// </summary>
     public partial class PageTransitor : UserControl
     {
-        #region DetendencyProperties
+        #region DependencyProperties
 
         public static readonly DependencyProperty CurrentPageProperty =
             DependencyProperty.Register("CurrentPage", typeof(object), typeof(PageTransitor),
@@ -28,7 +28,7 @@ namespace PageAnimator
 
         public object CurrentPage
         {
-            get { return (object)GetValue(CurrentPageProperty); }
+            get { return GetValue(CurrentPageProperty); }
             set { SetValue(CurrentPageProperty, value); }
         }
 
@@ -57,7 +57,7 @@ namespace PageAnimator
         private Storyboard slideInFromBottom;
         private Storyboard slideHorizontallyRL;
         private Storyboard slideHorizontallyLR;
-        bool _bIsAninmating = false;
+        bool _bIsAnimating = false;
         AutoResetEvent autoEvent;
         // Each transition is queued behind the one called before it, so they wait for the event
         // and run in the order they were called.
@@ -206,7 +206,7 @@ namespace PageAnimator
             autoEvent.Set();
             // Only the slide-in path tells the page it is fully visible; the other Completed
             // handlers do not.
-            ITransitionPage visiblePage = (null != currentPresenter.Content as ITransitionPage) ? (currentPresenter.Content as ITransitionPage) : null;
+            ITransitionPage visiblePage = currentPresenter.Content as ITransitionPage;
             if (null != visiblePage)
             {
                 visiblePage.OnPageVisible();
