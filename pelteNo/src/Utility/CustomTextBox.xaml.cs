@@ -35,7 +35,7 @@ namespace pelteNo.Utility
 
         public static readonly DependencyProperty IsReadOnlyProperty =
           DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(CustomTextBox),
-          new UIPropertyMetadata(new PropertyChangedCallback(OnReadOnlyPropertyChangedIs)));
+          new UIPropertyMetadata(new PropertyChangedCallback(OnIsReadOnlyPropertyChanged)));
 
         public CustomTextBox()
         {          
@@ -122,7 +122,7 @@ namespace pelteNo.Utility
         /// True paints the inner text box gray and false makes it transparent. The callback runs
         /// only when the value changes, so leaving the default of false never fires it.
         /// </summary>
-        public static void OnReadOnlyPropertyChangedIs(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        public static void OnIsReadOnlyPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             try
             {

@@ -210,7 +210,7 @@ namespace pelteNo.Utility
         private void ReadMultiProfileConfigFromReg()
         {
             const string SERVER_LIST = "GatewayList";
-            string uniqueVersion = null;
+            string encodedServerList = null;
             string regKeyVersionPath = String.Format("{0}\\{1}\\{2}", @"SOFTWARE", (FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location)).CompanyName, @"VIA");
             try
             {
@@ -221,14 +221,14 @@ namespace pelteNo.Utility
                     {
                         byte[] serverArray = (byte[]) regKey.GetValue(SERVER_LIST, null);
                         if (serverArray != null)
-                            uniqueVersion = Encoding.UTF8.GetString(serverArray, 0, serverArray.Length);
-                        if (String.IsNullOrEmpty(uniqueVersion))
+                            encodedServerList = Encoding.UTF8.GetString(serverArray, 0, serverArray.Length);
+                        if (String.IsNullOrEmpty(encodedServerList))
                         {
                             Logger.DebugPrint(VIAPluginBridge.LOG_LEVEL.LOG_LVL_INFO, VIAPluginBridge.DEBUG_FLAGS.GATEWAY_LIST_MGMT, String.Format("ReadMultiProfileConfigFromReg: Either Reg key doesn't exist or empty"));
                             return;
                         }
-                        Logger.DebugPrint(VIAPluginBridge.LOG_LEVEL.LOG_LVL_INFO, VIAPluginBridge.DEBUG_FLAGS.GATEWAY_LIST_MGMT, String.Format("ReadMultiProfileConfigFromReg: Admin configured servers - {0}", uniqueVersion));
-                        string serverList = MngdComponent.Instance.Decode(uniqueVersion);
+                        Logger.DebugPrint(VIAPluginBridge.LOG_LEVEL.LOG_LVL_INFO, VIAPluginBridge.DEBUG_FLAGS.GATEWAY_LIST_MGMT, String.Format("ReadMultiProfileConfigFromReg: Admin configured servers - {0}", encodedServerList));
+                        string serverList = MngdComponent.Instance.Decode(encodedServerList);
                         Logger.DebugPrint(VIAPluginBridge.LOG_LEVEL.LOG_LVL_INFO, VIAPluginBridge.DEBUG_FLAGS.GATEWAY_LIST_MGMT, String.Format("ReadMultiProfileConfigFromReg: Admin configured servers, after decode - {0}", serverList));
                        _vpnConfigurationAdmin = ExtractXmlContent(serverList);
                     }
@@ -358,9 +358,9 @@ namespace pelteNo.Utility
         /// Admin entries occupy the first positions and are read-only. Only positions at or after
         /// the admin count can be changed.
         /// </summary>
-        internal bool CanEntryBeEditedOrDeleted(int selectioIndex)
+        internal bool CanEntryBeEditedOrDeleted(int selectionIndex)
         {
-            return _vpnConfigurationAdmin == null || selectioIndex >= AdminEntryCount;
+            return _vpnConfigurationAdmin == null || selectionIndex >= AdminEntryCount;
         }
 
         /// <summary>

@@ -10,14 +10,14 @@ using VIAPluginBridge;
 namespace pelteNo.View
 {
     /// <summary>
-    /// Backs the controller list. Two indexes drive it: _selectioIndex is the highlighted row, and
+    /// Backs the controller list. Two indexes drive it: _selectionIndex is the highlighted row, and
     /// _userSelectedItem is the controller whose profile was last chosen for download. When they
     /// are equal, the highlighted row is the active controller, and edit and delete are disabled
     /// for it.
     /// </summary>
     class MultiControllerViewModel : BasePageViewModel
     {
-        int _selectioIndex;
+        int _selectionIndex;
         int _userSelectedItem;
         UserProfile _userProfile;
         bool _isDeleteRequired;
@@ -61,7 +61,7 @@ namespace pelteNo.View
         {
             // -1 means no row is highlighted; several members check for this before indexing
             // Controllers.
-            _selectioIndex = -1;
+            _selectionIndex = -1;
             _isDeleteRequired = false;
             _isDisconnectOldProfileInProgress = false;
             _userProfile = UserProfile.GetInstance;
@@ -84,12 +84,12 @@ namespace pelteNo.View
         {
             get
             {
-                return _selectioIndex;
+                return _selectionIndex;
             }
             set
             {
-                Logger.DebugPrint(LOG_LEVEL.LOG_INFO, DEBUG_FLAGS.DBG_UI, String.Format("User changed the controller entry from {0} to {1}", this._selectioIndex, value));
-                this._selectioIndex = value;
+                Logger.DebugPrint(LOG_LEVEL.LOG_INFO, DEBUG_FLAGS.DBG_UI, String.Format("User changed the controller entry from {0} to {1}", this._selectionIndex, value));
+                this._selectionIndex = value;
                 IsItemSelected = true;
                 OnPropertyChanged("SelectionIndex");
             }
@@ -117,7 +117,7 @@ namespace pelteNo.View
             {
                 // Example: row 2 highlighted and controller 2 active gives true, so the check mark
                 // shows and the edit and delete buttons are hidden.
-                return (_selectioIndex == _userSelectedItem);
+                return (_selectionIndex == _userSelectedItem);
             }
             set
             {
@@ -157,8 +157,8 @@ namespace pelteNo.View
             {
                 // With no highlighted row there is no name to show, so null is returned instead of
                 // indexing with -1.
-                if (_selectioIndex < 0) { return null; }
-                return Controllers[_selectioIndex].Name;
+                if (_selectionIndex < 0) { return null; }
+                return Controllers[_selectionIndex].Name;
             }
             set
             {
@@ -327,7 +327,7 @@ namespace pelteNo.View
             Logger.DebugPrint(LOG_LEVEL.LOG_INFO, DEBUG_FLAGS.DBG_UI, "OnOKCmd - Use clicked the OK Command");
             // The highlighted row is already the active controller, so no download is needed;
             // connect it, or show the status page if it is already connected.
-            if ((UserSelectedItem == _selectioIndex) && ((ViaAppState.GetInstance.VpnState != APPLICATION_STATE.AS_INVALID)))
+            if ((UserSelectedItem == _selectionIndex) && ((ViaAppState.GetInstance.VpnState != APPLICATION_STATE.AS_INVALID)))
             {
                 if (ViaAppState.GetInstance.VpnState == APPLICATION_STATE.AS_DISCONNECTED)
                 {
@@ -384,12 +384,12 @@ namespace pelteNo.View
                     }
                     // The chosen controller's settings are copied into the shared UserProfile, and
                     // the download call below reads them back from there.
-                    UserProfile.GetInstance.VpnUrl = Controllers[_selectioIndex].URL;
-                    UserProfile.GetInstance.Profile = Controllers[_selectioIndex].AuthProfile;
-                    UserProfile.GetInstance.AuthType = Controllers[_selectioIndex].Authtype;
-                    UserProfile.GetInstance.EncodeType = Controllers[_selectioIndex].Encodetype;
-					UserProfile.GetInstance.CertFilteringCriteria = Controllers[_selectioIndex].CertFilteringCriteria;
-					UserProfile.GetInstance.CertAuthPort = Controllers[_selectioIndex].CertAuthPort;
+                    UserProfile.GetInstance.VpnUrl = Controllers[_selectionIndex].URL;
+                    UserProfile.GetInstance.Profile = Controllers[_selectionIndex].AuthProfile;
+                    UserProfile.GetInstance.AuthType = Controllers[_selectionIndex].Authtype;
+                    UserProfile.GetInstance.EncodeType = Controllers[_selectionIndex].Encodetype;
+					UserProfile.GetInstance.CertFilteringCriteria = Controllers[_selectionIndex].CertFilteringCriteria;
+					UserProfile.GetInstance.CertAuthPort = Controllers[_selectionIndex].CertAuthPort;
                     // Waits for the state to become AS_INVALID, up to 5 checks of 1000 ms each
                     // (about 5 s). It blocks the calling thread, and the download proceeds anyway
                     // once the time runs out.
@@ -403,7 +403,7 @@ namespace pelteNo.View
                     }
                     // Marked as pending before the request, so CanDownload returns false and
                     // Cancel_Click refuses to leave until a response arrives.
-                    UserSelectedItem = this._selectioIndex;
+                    UserSelectedItem = this._selectionIndex;
                     UserProf.IsDownloadRequestInProgress = true;
                     Logger.DebugPrint(LOG_LEVEL.LOG_INFO, DEBUG_FLAGS.DBG_UI, string.Format("OnOKCmd - Requesting download profile for {0}", UserProfile.GetInstance.VpnUrl));
                     // The handler is set before the request is sent so that the response is routed
@@ -435,11 +435,11 @@ namespace pelteNo.View
         bool CanDownload()
         {
             bool bRet = true;
-            if((this._selectioIndex < 0) ||  (true == UserProf.IsDownloadRequestInProgress) )
+            if((this._selectionIndex < 0) ||  (true == UserProf.IsDownloadRequestInProgress) )
             {
                 bRet = false;
             }
-            else if(this._selectioIndex == _userSelectedItem)
+            else if(this._selectionIndex == _userSelectedItem)
             {
                 if(ViaAppState.GetInstance.AllowUserToConnect == false)
                 {
@@ -494,18 +494,18 @@ namespace pelteNo.View
         {
             // Editing or deleting the active controller, or acting with no row highlighted, is not
             // allowed.
-            if((_userSelectedItem == _selectioIndex) || (_selectioIndex < 0))
+            if((_userSelectedItem == _selectionIndex) || (_selectionIndex < 0))
             {
                 return false;
             }
-            return MultiProfileConfigContainer.Instance.CanEntryBeEditedOrDeleted(this._selectioIndex);
+            return MultiProfileConfigContainer.Instance.CanEntryBeEditedOrDeleted(this._selectionIndex);
         }
         void OnEditControllerEntry()
         {
             MsgEditControllerEntry Msg = new MsgEditControllerEntry();
-            Msg.ControllerUrl = Controllers[_selectioIndex].URL;
-            Msg.ControllerName = Controllers[_selectioIndex].Name;
-            Msg.SelectedIndex = _selectioIndex;
+            Msg.ControllerUrl = Controllers[_selectionIndex].URL;
+            Msg.ControllerName = Controllers[_selectionIndex].Name;
+            Msg.SelectedIndex = _selectionIndex;
             _viewModelManager.SendMessage(ViaPages.PageControllerAddEdit, Msg);
         }
         #endregion
@@ -568,18 +568,18 @@ namespace pelteNo.View
             if (bVal == "True")
             {
                 // Deletes the highlighted row; the No button only closes the prompt.
-                MultiProfileConfigContainer.Instance.DeleteControllerEntry(_selectioIndex);
+                MultiProfileConfigContainer.Instance.DeleteControllerEntry(_selectionIndex);
             }
             IsDeleteRequired = false;
         }
 
         bool CanDeleteControllerEntry()
         {
-            if ((_userSelectedItem == _selectioIndex) || (_selectioIndex < 0))
+            if ((_userSelectedItem == _selectionIndex) || (_selectionIndex < 0))
             {
                 return false;
             }
-            return MultiProfileConfigContainer.Instance.CanEntryBeEditedOrDeleted(this._selectioIndex);
+            return MultiProfileConfigContainer.Instance.CanEntryBeEditedOrDeleted(this._selectionIndex);
         }
 
         void OnDeleteControllerEntry()

@@ -145,24 +145,24 @@ namespace pelteNo.View
         /// Formats a bit rate using integer division, so fractions are dropped, and the limits are
         /// exclusive: 1,500,000 gives "1 Mbps", 1,000,000 gives "1000 Kbps", 1000 gives "1000 bps".
         /// </summary>
-        public string ConvertTheUnits(uint bites)
+        public string ConvertTheUnits(uint bits)
         {
             string dataSpeed;
             uint speed = 0;
-            if (bites > (1000 * 1000))
+            if (bits > (1000 * 1000))
             {
                 dataSpeed = " Mbps";
-                speed = (bites / 1000 / 1000);
+                speed = (bits / 1000 / 1000);
             }
-            else if (bites > (1000))
+            else if (bits > (1000))
             {
                 dataSpeed = " Kbps";
-                speed = (bites / 1000);
+                speed = (bits / 1000);
             }
             else
             {
                 dataSpeed = " bps";
-                speed = bites;
+                speed = bits;
             }
             return (speed.ToString() + dataSpeed);
         }

@@ -64,13 +64,13 @@ namespace pelteNo.View
                 // Certificate second; anything else throws and is only logged.
                 object[] data = (object[])parameter;
                 var window = (System.Windows.Window)data[0];
-                var cerficate = (Certificate)data[1];
+                var certificate = (Certificate)data[1];
                 Logger.DebugPrint(LOG_LEVEL.TRACE, DEBUG_FLAGS.LOG_MGR_UI, "On certicate info click");
 
                 // The window's handle is passed to the certificate dialog along with the
                 // certificate details.
                 var helper = new WindowInteropHelper(window);
-                VIACertificate.Instance.ShowCertificateInfo(cerficate.Location, helper.Handle, cerficate.Issuer, cerficate.SerialNumber);
+                VIACertificate.Instance.ShowCertificateInfo(certificate.Location, helper.Handle, certificate.Issuer, certificate.SerialNumber);
             }
             catch (Exception ex)
             {

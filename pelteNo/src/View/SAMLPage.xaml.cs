@@ -127,7 +127,7 @@ namespace pelteNo.View
             
         }
 
-        private void NavigationRequestHandler(string url, string urlResutl, string controller, string data)
+        private void NavigationRequestHandler(string url, string urlResult, string controller, string data)
         {
             try
             {
@@ -374,7 +374,7 @@ namespace pelteNo.View
                 
         }
 
-        private void PopOutSAMLPage(int p, String s1, String s2)
+        private void PopOutSAMLPage(int result, String user, String password)
         {
 
             // A screenshot of the browser area is placed over the grid before the hosted browser
@@ -393,7 +393,7 @@ namespace pelteNo.View
             SAMLViewModel vModel;
             if ((vModel = this.DataContext as SAMLViewModel) != null)
             {
-                vModel.SAMLFlowCompleted(p, s1, s2);
+                vModel.SAMLFlowCompleted(result, user, password);
             }
             else
             {

@@ -300,9 +300,9 @@ namespace pelteNo.View
         /// Lets the copies above call ForEach on any IEnumerable. A null source throws when foreach
         /// starts.
         /// </summary>
-        public static void ForEach<T>(this IEnumerable<T> enumarable, Action<T> action)
+        public static void ForEach<T>(this IEnumerable<T> enumerable, Action<T> action)
         {
-            foreach (T item in enumarable)
+            foreach (T item in enumerable)
             {
                 action(item);
             }
