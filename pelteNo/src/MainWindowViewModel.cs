@@ -548,8 +548,7 @@ namespace pelteNo
         /// </summary>
         private void OnPinCancelCmd()
         {
-            string pin = " ";
-            mngdComp.OnUserPin(1, pin);
+            mngdComp.OnUserPin(1, " ");
             _appState.IsPinRequired = false;  
             _appState.strMsg = null;            
         }
@@ -684,7 +683,7 @@ namespace pelteNo
                         int isAlwaysMinimize = (int)key.GetValue("AlwaysMinimize", 0);
 
                         // Only 1 means always minimized; 0 or 2 both mean not.
-                        ViaAppState.GetInstance.IsAppAlwaysMinimized = (isAlwaysMinimize == 1) ? true : false;
+                        ViaAppState.GetInstance.IsAppAlwaysMinimized = (isAlwaysMinimize == 1);
                         Logger.DebugPrint(LOG_LEVEL.CALLTRACE, DEBUG_FLAGS.ANUI_TRACE,
                            string.Format("ReadRegForAlwaysMinimizeKey: alwaysMinimize - {0}",
                            ViaAppState.GetInstance.IsAppAlwaysMinimized));

@@ -60,7 +60,7 @@ namespace pelteNo.Converter
                 {
                     foreach (VPNController item in controllerList)
                     {
-                        if ((object)item == values[2] && i == selectedIndex)
+                        if (item == values[2] && i == selectedIndex)
                         {
                             if (parameter != null && parameter.ToString() == "AutomationIsSelected") { return "Selected"; }
                             return Visibility.Visible;

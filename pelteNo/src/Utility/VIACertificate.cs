@@ -25,9 +25,8 @@ namespace pelteNo.Utility
         /// </summary>
         public void ShowCertificateInfo(System.Security.Cryptography.X509Certificates.StoreLocation loc, System.IntPtr wnd, String issuer,  String serialNumber)
         {
-            String serial = string.Empty;
             // The serial is searched in the opposite byte order from the one it arrives in.
-            serial = StringReverse(serialNumber);
+            String serial = StringReverse(serialNumber);
             
             Logger.DebugPrint(VIAPluginBridge.LOG_LEVEL.LOG_LVL_VERBOSE, VIAPluginBridge.DEBUG_FLAGS.GATEWAY_LIST_MGMT, "Selected certificate - issuer: " +
                         issuer + ", serial number: " + serial);
@@ -56,7 +55,6 @@ namespace pelteNo.Utility
                 X509Certificate2 x509 = enumerator.Current;
                 try
                 {
-                    byte[] rawdata = x509.RawData;
                     X509Certificate2UI.DisplayCertificate(x509, wnd);
                     // Releases the certificate's resources after the dialog is shown.
                     x509.Reset();
@@ -83,8 +81,7 @@ namespace pelteNo.Utility
                 c[j - 1] = serialNumber[i];
                 c[j] = serialNumber[i + 1];
             }
-            String serial = new string(c);
-            return serial;
+            return new string(c);
         }
     }
 }

@@ -140,9 +140,8 @@ namespace pelteNo.View
         {
             _passwordContainer = parameter as IGetPassword;
 
-            UserProfile p = this._userProfile;
             Logger.DebugPrint( LOG_LEVEL.INFO, DEBUG_FLAGS.APR_COMMON,
-                      string.Format( "User clicked download button with entries, url - {0}, user - {1}", p.VpnUrl, p.UserName ) );
+                      string.Format( "User clicked download button with entries, url - {0}, user - {1}", _userProfile.VpnUrl, _userProfile.UserName ) );
             // An empty URL is rejected before the in-progress flag is set, so the Download button
             // stays enabled.
             if ( string.IsNullOrEmpty( this._userProfile.VpnUrl ) )

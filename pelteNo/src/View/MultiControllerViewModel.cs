@@ -399,7 +399,7 @@ namespace pelteNo.View
                         {
                             break;
                         }
-                        System.Threading.Thread.Sleep((int)1000);
+                        System.Threading.Thread.Sleep(1000);
                     }
                     // Marked as pending before the request, so CanDownload returns false and
                     // Cancel_Click refuses to leave until a response arrives.

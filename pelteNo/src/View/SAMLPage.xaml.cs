@@ -73,7 +73,7 @@ namespace pelteNo.View
         {
             if (_host != null)
             {
-                Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), "Going to dispose the host and browser controll");
+                Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, "Going to dispose the host and browser controll");
                 grid1.Children.Remove(_host);
                 _host.Dispose();
                 _anWebBrowser.Dispose();
@@ -90,7 +90,7 @@ namespace pelteNo.View
             // Hides the screenshot that may have been left over the grid by an earlier pop-out.
             BrowserMask.Visibility = Visibility.Hidden;     
 
-            Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), "Creating host and browser");
+            Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, "Creating host and browser");
             _host = new WindowsFormsHost();
             _anWebBrowser = new ANWebBrowser();
             _host.Child = _anWebBrowser;
@@ -132,10 +132,10 @@ namespace pelteNo.View
             try
             {
                 SAMLViewModel vModel = this.DataContext as SAMLViewModel;
-                Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), "Going to navigate");
+                Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, "Going to navigate");
                 if (_anWebBrowser != null)
                 {
-                    Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), "Going to dispose the old browser");
+                    Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, "Going to dispose the old browser");
                 }
 
                 SetupBrowserControl();
@@ -143,7 +143,7 @@ namespace pelteNo.View
                 // the catch block and pops the page out.
                 vModel.IsPageError = false;
 
-                Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), String.Format("Going to navigate to {0}", url));
+                Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, String.Format("Going to navigate to {0}", url));
                 _navigationUrl = url;
                 // The form data is posted as UTF-8 bytes with a form-urlencoded header. The empty
                 // target name keeps the load inside this browser.
@@ -153,7 +153,7 @@ namespace pelteNo.View
             }
             catch (Exception e)
             {
-                Logger.DebugPrint(LOG_LEVEL.ERROR, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), String.Format("Error - {0}", e.Message));
+                Logger.DebugPrint(LOG_LEVEL.ERROR, DEBUG_FLAGS.CLIENT, String.Format("Error - {0}", e.Message));
                 // Any failure while setting up or posting ends the flow with result 1.
                 PopOutSAMLPage(1, null, null);
             }
@@ -210,7 +210,7 @@ namespace pelteNo.View
                 // without asking.
                 if (param == DLGTYPES.DLGTYPES_TRUST)
                 {
-                    Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), String.Format("Going to show Security Alert PopUp"));
+                    Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, String.Format("Going to show Security Alert PopUp"));
 
                     popup = new SecurityAlert();
                     popup.DataContext = ViaAppState.GetInstance;
@@ -222,7 +222,7 @@ namespace pelteNo.View
                     DialogResult = popup.ShowDialog();
                     _isSecurityAlertOnTop = false;
 
-                    Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), String.Format("User has responded with \"{0}\" option", DialogResult == true ? "Yes" : "No"));
+                    Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, String.Format("User has responded with \"{0}\" option", DialogResult == true ? "Yes" : "No"));
 
                     // Not when OnShowExitWarning closed the prompt: it has popped the page out
                     // already, and that cleared IsXAuthSAMLRequired.
@@ -237,7 +237,7 @@ namespace pelteNo.View
             {
                 // If the prompt throws, the dialog is reported as refused.
                 DialogResult = false;
-                Logger.DebugPrint(LOG_LEVEL.ERROR, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), String.Format("Exception occured while handling Security Alert - {0}", e.Message));
+                Logger.DebugPrint(LOG_LEVEL.ERROR, DEBUG_FLAGS.CLIENT, String.Format("Exception occured while handling Security Alert - {0}", e.Message));
             }
             // DialogResult is never null at this point: it starts true, and ShowDialog on this
             // window returns true or false from its buttons.
@@ -246,19 +246,18 @@ namespace pelteNo.View
 
         void browser_NavigateError(object sender, WebBrowserNavigateErrorEventArgs e)
         {
-            Logger.DebugPrint(LOG_LEVEL.ERROR, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), String.Format("Navigation failed. status - {0}", e.StatusCode));
+            Logger.DebugPrint(LOG_LEVEL.ERROR, DEBUG_FLAGS.CLIENT, String.Format("Navigation failed. status - {0}", e.StatusCode));
 
             string urlString = e.Url;
             // The address is logged in chunks of at most 256 characters. A 600-character address
             // gives two lines of 256, then one line of 88.
             while (urlString.Length > 256)
             {
-                string temp = urlString.Substring(0, 256);
-                Logger.DebugPrint(LOG_LEVEL.ERROR, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), String.Format("Navigation failed. url - {0}", temp));
+                Logger.DebugPrint(LOG_LEVEL.ERROR, DEBUG_FLAGS.CLIENT, String.Format("Navigation failed. url - {0}", urlString.Substring(0, 256)));
                 urlString = urlString.Substring(256);
             }
 
-            Logger.DebugPrint(LOG_LEVEL.ERROR, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), String.Format("Navigation failed.  url - {0}", urlString));
+            Logger.DebugPrint(LOG_LEVEL.ERROR, DEBUG_FLAGS.CLIENT, String.Format("Navigation failed.  url - {0}", urlString));
 
             SAMLViewModel vModel = this.DataContext as SAMLViewModel;
 
@@ -288,7 +287,7 @@ namespace pelteNo.View
             if (vModel == null)
                 return;
 
-            Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), String.Format("Navigated URL - {0}", e.Url));
+            Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, String.Format("Navigated URL - {0}", e.Url));
 
             // The final result page is recognised only by an exact, case-sensitive match of the
             // current address with URLResult. Redirects through other pages fall through and are
@@ -296,14 +295,14 @@ namespace pelteNo.View
             if (string.Compare(vModel.URLResult, _anWebBrowser.Url.ToString()) == 0)
             {
 
-                Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), "Final SAML page loaded");
+                Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, "Final SAML page loaded");
 
                 System.Windows.Forms.HtmlDocument htmlDocument = _anWebBrowser.Document;
                 // The result page must carry an element with id "status". Its exact inner text
                 // "Success" is the only value that leads to reading the cookies.
                 if (htmlDocument.All["status"] != null)
                 {
-                    Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), "Found the status tag");
+                    Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, "Found the status tag");
 
                     if (htmlDocument.All["status"].InnerText == "Success")
                     {
@@ -322,14 +321,14 @@ namespace pelteNo.View
                     }
                     else
                     {
-                        Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), "Authentication failed");
+                        Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, "Authentication failed");
                         vModel.IsPageError = true;
                     }
                 }
                 else
                 {
                     vModel.IsPageError = true;
-                    Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), "May be status tag missing in the page. Failed to read the page.");
+                    Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, "May be status tag missing in the page. Failed to read the page.");
                 }
             }
         }
@@ -403,7 +402,7 @@ namespace pelteNo.View
             }
 
 
-            Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), "Going to pop out the SAML page");
+            Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, "Going to pop out the SAML page");
             // Clearing this flag last stops OnShowExitWarning from acting on a page that has
             // already popped out.
             ViaAppState.GetInstance.IsXAuthSAMLRequired = false;
@@ -411,7 +410,7 @@ namespace pelteNo.View
 
         private void CancelBtn_Click(object sender, RoutedEventArgs e)
         {
-            Logger.DebugPrint(LOG_LEVEL.DEBUG, (DEBUG_FLAGS)(DEBUG_FLAGS.CLIENT), "User has clicked on cancel button.");
+            Logger.DebugPrint(LOG_LEVEL.DEBUG, DEBUG_FLAGS.CLIENT, "User has clicked on cancel button.");
             PopOutSAMLPage(1, null, null);
             return;
         }
